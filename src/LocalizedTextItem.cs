@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class LocalizedTextItem
+{
+    public string text;
+
+    public Language language;
+}
