@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using InControl;
 
 /// <summary>
 /// Button driven by mouse and touches. A press needs a touch to both start and end on

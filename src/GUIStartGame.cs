@@ -33,7 +33,7 @@ public class GUIStartGame : GUIState
         if (Scene.sceneIdToLoad != -1)
         {
             Scene.SetScene(Scene.sceneIdToLoad,
-                onLoaded: delegate
+                callback: delegate
                 {
                     // -1 means no pending scene. The id is cleared only once loading finishes, so
                     // each request is used once.

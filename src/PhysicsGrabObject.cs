@@ -49,7 +49,7 @@ public class PhysicsGrabObject : MonoBehaviour {
 				jointBreak.onBreak.AddListener(OnBreak);
 			}
 
-			if (settings.grabSound) settings.grabSound.Play(transform.position);
+			if (settings.grabSound) settings.grabSound.Play(transform.position, 1f);
 		}
 
 		SendGrabEvent();

@@ -10,8 +10,8 @@ public class SexChangeStateStart : ObjectFSMState
 
     public override void OnEnterState()
     {
-        // Direction.Non means no earlier scene set a direction, so the existing lookDir is kept.
-        if (Scene.lastSceneDirection != Direction.Non)
+        // Direction.None means no earlier scene set a direction, so the existing lookDir is kept.
+        if (Scene.lastSceneDirection != Direction.None)
         {
             character.lookDir = Scene.lastSceneDirection;
         }

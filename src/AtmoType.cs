@@ -1,0 +1,8 @@
+public enum AtmoType
+{
+	None,
+	Inside,
+	Outside,
+	Night,
+	Birds
+}

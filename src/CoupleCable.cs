@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CoupleCable : MonoBehaviour
+{
+    public void OnAnimationEvent(string eventName)
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class FingerPuppet : MonoBehaviour
+{
+    public void ToggleStiff()
+    {
+    }
+
+    public void SetStiffImmediately()
+    {
+    }
+}

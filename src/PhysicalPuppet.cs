@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class PhysicalPuppet : MonoBehaviour
+{
+    public void FinishPhysics(float time, Action onFinished)
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SliderMotorTarget : MonoBehaviour
+{
+    public void AnimateTo(float target)
+    {
+    }
+}
