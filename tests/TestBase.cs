@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,70 @@ public abstract class TestBase
 		go.transform.position = new Vector3(0, 0, -10);
 		go.GetComponent<Camera>().orthographicSize = 5;
 		return go.AddComponent<MainCamera>();
+	}
+
+	/// <summary>The game scene's shared objects, as the scene holds them.</summary>
+	protected sealed class GameScene
+	{
+		public Game game;
+		public MainCamera camera;
+		public AtmoManager atmo;
+		public MusicPlayer music;
+		public AnimationManager animations;
+		public Scene scene;
+		public ObjectFSM subScenes;
+	}
+
+	/// <summary>Loads "scene" as the player does (Awake held back until all objects exist): Game, main camera,
+	/// atmosphere sources, music, character and animation managers and the Scene with its sub-scene FSM; build adds
+	/// the test's own objects, usually sub-scenes made with AddSubScene.</summary>
+	protected static GameScene LoadGameScene(Action<GameScene> build = null, params SpriteAnimation[] animations)
+	{
+		var s = new GameScene();
+		Host.RegisterScene(1, "scene", () =>
+		{
+			s.game = MakeGame();
+			s.camera = MakeCamera();
+			var atmo = new GameObject("Atmo");
+			AudioSource Source(string name)
+			{
+				var go = new GameObject(name, typeof(AudioSource));
+				go.transform.parent = atmo.transform;
+				var src = go.GetComponent<AudioSource>();
+				src.clip = AudioClip.Create(name, 441000, 1, 44100, false);
+				src.loop = true;
+				src.volume = 0.8f;
+				return src;
+			}
+			AudioSource inside = Source("inside"), outside = Source("outside"), night = Source("night"), birds = Source("birds");
+			s.atmo = atmo.AddComponent<AtmoManager>();
+			s.atmo.inside = inside; s.atmo.outside = outside; s.atmo.night = night; s.atmo.birds = birds;
+			var music = new GameObject("Music", typeof(AudioSource));
+			music.GetComponent<AudioSource>().clip = AudioClip.Create("music", 4410000, 1, 44100, false);
+			s.music = music.AddComponent<MusicPlayer>();
+			new GameObject("Characters", typeof(CharacterManager));
+			s.animations = new GameObject("Animations").AddComponent<AnimationManager>();
+			s.animations.allAnimations = animations;
+			s.scene = new GameObject("Scene").AddComponent<Scene>();
+			s.subScenes = new GameObject("SubScenes").AddComponent<ObjectFSM>();
+			s.subScenes.transform.parent = s.scene.transform;
+			s.scene.subSceneFsm = s.subScenes;
+			s.scene.loadableScenes = new List<SubSceneState>();
+			build?.Invoke(s);
+		});
+		Host.LoadScene(1);
+		return s;
+	}
+
+	/// <summary>A sub-scene state under the scene's sub-scene FSM; loadable ones count for progress and the menu.</summary>
+	protected static SubSceneState AddSubScene(GameScene s, string name, bool loadable = true)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = s.subScenes.transform;
+		var state = go.AddComponent<SubSceneState>();
+		state.endings = new List<SubSceneState.SceneEnd>();
+		if (loadable) s.scene.loadableScenes.Add(state);
+		return state;
 	}
 
 	protected static void Frames(int n = 1) => Host.Step(n);
