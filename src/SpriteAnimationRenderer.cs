@@ -30,7 +30,7 @@ public class SpriteAnimationRenderer : MonoBehaviour {
 	/// <summary>
 	/// Null shows nothing, as while a puppet prefab is shown.
 	/// </summary>
-	public void ShowFrame(CompoundSprite sprite) {
+	internal void ShowFrame(CompoundSprite sprite) {
 		frame = sprite;
 		float sign = flipped ? -1 : 1;
 		if(mainRenderer) {
@@ -58,7 +58,7 @@ public class SpriteAnimationRenderer : MonoBehaviour {
 	/// <summary>
 	/// Puts an instance of the prefab under this object, in place of the frames.
 	/// </summary>
-	public SpriteAnimationPrefab ShowPrefab(GameObject prefab) {
+	internal SpriteAnimationPrefab ShowPrefab(GameObject prefab) {
 		ClearPrefab();
 		GameObject go = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
 		go.transform.parent = transform;
@@ -67,7 +67,7 @@ public class SpriteAnimationRenderer : MonoBehaviour {
 		return activePrefabInstance;
 	}
 
-	public void ClearPrefab() {
+	internal void ClearPrefab() {
 		if(activePrefabInstance) {
 			Destroy(activePrefabInstance.gameObject);
 		}
