@@ -305,11 +305,11 @@ namespace UnityEngine
 
 		static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy;
 
+		/// <summary>Those that become live during the pass get it from the next frame on, as in Unity.</summary>
 		static void Pass(string message)
 		{
-			foreach (MonoBehaviour mb in behaviours.ToArray())
+			foreach (MonoBehaviour mb in behaviours.Where(Live).ToArray())
 			{
-				if (!Live(mb)) continue;
 				if (!mb.started) Begin(mb);
 				if (Live(mb)) Call(mb, message);
 			}
