@@ -26,6 +26,6 @@ public class AutoTextScale : MonoBehaviour
 			text = GetComponent<Text>();
 		}
 		
-		text.fontSize = smallScreenFontSize;
+		if (ScreenManager.IsSmallScreen) text.fontSize = smallScreenFontSize;
 	}
 }
