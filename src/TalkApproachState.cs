@@ -1,5 +1,32 @@
 using UnityEngine;
 
+/// <summary>
+/// Starts the talk between the player and the one it meets, and ends the sub-scene when the
+/// dialog ends.
+/// </summary>
 public class TalkApproachState : ObjectFSMState
 {
+    public Character player;
+    public Character npc;
+    public Dialog dialog;
+
+    public override void OnEnterState()
+    {
+        base.OnEnterState();
+
+        dialog.OnDialogEnded += OnDialogEnded;
+        dialog.StartTalking(player, npc);
+    }
+
+    public override void OnExitState()
+    {
+        dialog.OnDialogEnded -= OnDialogEnded;
+
+        base.OnExitState();
+    }
+
+    void OnDialogEnded(DialogData.DialogEndingType type)
+    {
+        GetComponentInParent<SubSceneState>().End();
+    }
 }
