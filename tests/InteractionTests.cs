@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 // Jobs 13 to 20: input, grab and drag, plugs, cables, buttons, cursor and touch feedback, pins, puppet trigger.
 public class InteractionTests : TestBase, IDisposable
 {
-	public void Dispose() => Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
+	public void Dispose() => NoExceptions();
 	readonly List<string> log = new List<string>();
 
 	class Handler : MonoBehaviour, IGrabHandler

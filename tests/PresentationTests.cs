@@ -221,7 +221,7 @@ public class PresentationTests : TestBase
 		Frames();
 		Assert.Equal((1f, 0.5f), (lone.scaleFactor, ((RectTransform)lone.transform).anchorMin.x));
 		Assert.Same(other, set.worldCamera);
-		Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
+		NoExceptions();
 	}
 
 	[Fact]
@@ -257,6 +257,6 @@ public class PresentationTests : TestBase
 		ev.OnButtonDown(null);
 		ev.OnButtonUp(null);
 		Assert.Empty(Scene.mainCamera.GetComponentsInChildren<AudioSource>());
-		Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
+		NoExceptions();
 	}
 }

@@ -31,18 +31,7 @@ public class PuzzleTests : TestBase
 		return go.AddComponent<T>();
 	}
 
-	// A male plug (dynamic body) or a female socket (kinematic, still offered).
-	static Plug MakePlug(Component parent, Vector2 pos, bool socket = false)
-	{
-		var body = Under<Rigidbody2D>(parent, pos);
-		body.isKinematic = socket;
-		body.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
-		var p = body.gameObject.AddComponent<Plug>();
-		p.type = socket ? Plug.PlugType.Female : Plug.PlugType.Male;
-		p.direction = socket ? Plug.PlugDirection.Front : Plug.PlugDirection.Back;
-		p.hideIfKinematic = false;
-		return p;
-	}
+	static Plug MakePlug(Component parent, Vector2 pos, bool socket = false) => MakePlug(Under<Rigidbody2D>(parent, pos), socket);
 
 	static void PlugAt(Plug plug, Plug socket) { plug.transform.position = socket.transform.position; plug.PlugIn(socket); }
 
@@ -72,19 +61,6 @@ public class PuzzleTests : TestBase
 	}
 
 	static void ClickAt(Component c) { Click(ScreenOf(c.transform.position)); Frames(); }
-
-	static void Drag(Vector2 from, Vector2 to)
-	{
-		Host.SetMouse(ScreenOf(from));
-		Host.SetMouseButton(0, true);
-		Frames(3);
-		for (int i = 1; i <= 20; i++) { Host.SetMouse(ScreenOf(Vector2.Lerp(from, to, i / 20f))); Frames(); }
-		Frames(10);
-		Host.SetMouseButton(0, false);
-		Frames(2);
-	}
-
-	static void NoExceptions() => Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
 
 	[Fact]
 	public void SubSceneSettingsAndDelayedEndIntoTheMatchingStart()

@@ -79,17 +79,6 @@ public class SceneTests : TestBase
 		return root;
 	});
 
-	static Plug MakePlug(Rigidbody2D body, bool socket)
-	{
-		body.isKinematic = socket;
-		body.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
-		var p = body.gameObject.AddComponent<Plug>();
-		p.type = socket ? Plug.PlugType.Female : Plug.PlugType.Male;
-		p.direction = socket ? Plug.PlugDirection.Front : Plug.PlugDirection.Back;
-		p.hideIfKinematic = false;
-		return p;
-	}
-
 	static void Tick(int n = 1)
 	{
 		float end = FrameTickManager.time + (n - 0.5f) * FrameTickManager.deltaTime;
@@ -97,19 +86,6 @@ public class SceneTests : TestBase
 	}
 
 	static Vector2 At(Component o) => ScreenOf(o.transform.position + Vector3.up);
-
-	static void Drag(Vector2 from, Vector2 to, int steps = 20)
-	{
-		Host.SetMouse(ScreenOf(from));
-		Host.SetMouseButton(0, true);
-		Frames(3);
-		for (int i = 1; i <= steps; i++) { Host.SetMouse(ScreenOf(Vector2.Lerp(from, to, (float)i / steps))); Frames(); }
-		Frames(5);
-		Host.SetMouseButton(0, false);
-		Frames(2);
-	}
-
-	static void Clean() => Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
 
 	[Fact]
 	public void ChainEndsOnTheSecondImpactAndRestartsOnceAfterTheFirst()
@@ -134,7 +110,7 @@ public class SceneTests : TestBase
 		Assert.Equal(2, done.Count(n => n == "anim-chaindisconnected-slide-chainwait"));
 		Assert.Single(done, "anim-chainidle");
 		Assert.Contains("anim-chainimpact", done);
-		Clean();
+		NoExceptions();
 	}
 
 	[Theory, InlineData(true), InlineData(false)]
@@ -162,12 +138,12 @@ public class SceneTests : TestBase
 		Frames();
 		Assert.Equal(!day, s.camera.isInverted);
 		float to = day ? -2.5f : 3.5f;
-		Drag(new Vector2(-3, -4), new Vector2(-3, to));
+		Drag(new Vector2(-3, -4), new Vector2(-3, to), 20, 5);
 		Assert.True(st.left.GetComponentInChildren<PuppetLegs>().maxReached);
 		Frames(40);
 		Assert.Equal("anim-cc-pulledguyL-puppet", st.left.currentAction);
 		Assert.NotSame(next, s.subScenes.currentState);
-		Drag(new Vector2(3, -4), new Vector2(3, to));
+		Drag(new Vector2(3, -4), new Vector2(3, to), 20, 5);
 		Frames(2);
 		if (!day)
 		{
@@ -189,7 +165,7 @@ public class SceneTests : TestBase
 		Tick(3);
 		Assert.Equal(1, plugs);
 		Assert.Same(next, s.subScenes.currentState);
-		Clean();
+		NoExceptions();
 	}
 
 	[Fact]
@@ -221,7 +197,7 @@ public class SceneTests : TestBase
 		Click(button);
 		Assert.True(s.camera.isInverted);
 		Tick(2);
-		Drag(new Vector2(-2, 2), Vector2.zero);
+		Drag(new Vector2(-2, 2), Vector2.zero, 20, 5);
 		Assert.True(st.socket.plugged);
 		Assert.True(s.camera.isInverted);
 		Host.StepSeconds(0.6f);
@@ -239,7 +215,7 @@ public class SceneTests : TestBase
 		Assert.Equal(1, Progress.levelProgress);
 		Frames();
 		Assert.Same(next, s.subScenes.currentState);
-		Clean();
+		NoExceptions();
 	}
 
 	static List<LocalizedTextItem> L(string text, Language lang = Language.En) => new List<LocalizedTextItem> { new LocalizedTextItem { text = text, language = lang } };
@@ -311,7 +287,7 @@ public class SceneTests : TestBase
 		Assert.IsType<TalkApproachState>(fsm.currentState);
 		Assert.Equal(female, c.isFemale);
 		Assert.Equal("Hi", Object.FindObjectOfType<Dialog>().npcPlayerText.text);
-		Clean();
+		NoExceptions();
 	}
 
 	[Fact]
@@ -349,7 +325,7 @@ public class SceneTests : TestBase
 		Assert.Equal("Ok", d.buttonTexts[0].text);
 		Frames(300);
 		Assert.NotEqual(0, d.buttonTexts[0].transform.localEulerAngles.z);
-		Clean();
+		NoExceptions();
 	}
 
 	[Fact]
@@ -377,7 +353,7 @@ public class SceneTests : TestBase
 		var events = new List<string>();
 		row.OnAnimationEvent += (ch, e) => events.Add(c.IndexOf(ch) + e);
 		Tick(4);
-		Drag(new Vector2(-1, 1), new Vector2(-2.3f, 1), 3);
+		Drag(new Vector2(-1, 1), new Vector2(-2.3f, 1), 3, 5);
 		Tick(3);
 		Assert.Equal(Direction.Left, c[1].lookDir);
 		Click(new Vector2(20, 300));
@@ -406,6 +382,6 @@ public class SceneTests : TestBase
 		Assert.Same(c[1], row.activeCharacter);
 		Frames();
 		Assert.Same(hit, s.subScenes.currentState);
-		Clean();
+		NoExceptions();
 	}
 }

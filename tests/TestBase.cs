@@ -127,6 +127,33 @@ public abstract class TestBase
 		Host.Step();
 	}
 
+	/// <summary>A mouse drag: press at from, move there in steps, hold settle frames, release.</summary>
+	protected static void Drag(Vector2 from, Vector2 to, int steps = 20, int settle = 10)
+	{
+		Host.SetMouse(ScreenOf(from));
+		Host.SetMouseButton(0, true);
+		Frames(3);
+		for (int i = 1; i <= steps; i++) { Host.SetMouse(ScreenOf(Vector2.Lerp(from, to, (float)i / steps))); Frames(); }
+		Frames(settle);
+		Host.SetMouseButton(0, false);
+		Frames(2);
+	}
+
+	/// <summary>No message or coroutine of the game threw (the stand-in logs those, as Unity does).</summary>
+	protected static void NoExceptions() => Assert.DoesNotContain(Host.log, l => l.StartsWith("Exception"));
+
+	/// <summary>A male plug on a dynamic body, or a female socket on a kinematic one that is still offered.</summary>
+	protected static Plug MakePlug(Rigidbody2D body, bool socket)
+	{
+		body.isKinematic = socket;
+		body.gameObject.AddComponent<CircleCollider2D>().radius = 0.3f;
+		var p = body.gameObject.AddComponent<Plug>();
+		p.type = socket ? Plug.PlugType.Female : Plug.PlugType.Male;
+		p.direction = socket ? Plug.PlugDirection.Front : Plug.PlugDirection.Back;
+		p.hideIfKinematic = false;
+		return p;
+	}
+
 	/// <summary>The screen point of a world position through the main camera.</summary>
 	protected static Vector2 ScreenOf(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 }
