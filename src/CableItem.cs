@@ -11,18 +11,12 @@ public class CableItem : MonoBehaviour
 
 	private int contacts;
 
-	// Looked up on first use too, because Cable reads them right after instantiating the item.
+	// Looked up on first use, because Cable reads them right after instantiating the item.
 	public Rigidbody2D rigidbody2D => _rigidbody2D ? _rigidbody2D : (_rigidbody2D = GetComponent<Rigidbody2D>());
 
 	public HingeJoint2D hingeJoint2D => _hingeJoint2D ? _hingeJoint2D : (_hingeJoint2D = GetComponent<HingeJoint2D>());
 
 	public bool isColliding => contacts > 0;
-
-	private void Awake()
-	{
-		_rigidbody2D = GetComponent<Rigidbody2D>();
-		_hingeJoint2D = GetComponent<HingeJoint2D>();
-	}
 
 	private void OnCollisionEnter2D(Collision2D collision)
 	{
