@@ -22,7 +22,7 @@ public static class AudioUtils
 
 	/// <summary>
 	/// Plays the clip from a new child object of attachTo (of container when null) at localPos. The child is
-	/// destroyed when a clip that doesn't loop ends.
+	/// destroyed once the source has stopped: its own play ran out, or a caller stopped it.
 	/// </summary>
 	public static AudioSource PlayClip(AudioClip clip, float volume, GameObject attachTo, Vector3 localPos = default(Vector3), float pitch = 1f, bool loop = false, float spatialBlend = 1f)
 	{
@@ -36,10 +36,7 @@ public static class AudioUtils
 		source.loop = loop;
 		source.spatialBlend = spatialBlend;
 		source.Play();
-		if (!loop)
-		{
-			Object.Destroy(go, clip ? clip.length : 0f);
-		}
+		go.AddComponent<DestroyWhenStopped>();
 		return source;
 	}
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts the talk between the player and the one it meets, and ends the sub-scene when the
-/// dialog ends.
+/// dialog ends, with the ending named after the dialog's ending type.
 /// </summary>
 public class TalkApproachState : ObjectFSMState
 {
@@ -27,6 +27,6 @@ public class TalkApproachState : ObjectFSMState
 
     void OnDialogEnded(DialogData.DialogEndingType type)
     {
-        GetComponentInParent<SubSceneState>().End();
+        GetComponentInParent<SubSceneState>().End(type.ToString());
     }
 }

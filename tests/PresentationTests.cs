@@ -144,6 +144,12 @@ public class PresentationTests : TestBase
 		Assert.Null(steps.Play(Vector3.zero, 1f));
 		var clicks = Sound("click", SoundDefinition.SelectMode.InOrder, "x", "y", "z");
 		Assert.Equal("xyzx", string.Concat(Enumerable.Range(0, 4).Select(i => { Frames(4); return Clip(clicks.Play(Vector3.zero, 1f)); })));
+		Frames(4);
+		AudioSource slow = clicks.Play(Vector3.zero, 1f, 0.5f); // a 0.1 s clip at half pitch plays 0.2 s, then goes
+		Host.StepSeconds(0.15f);
+		Assert.True(slow && slow.isPlaying);
+		Host.StepSeconds(0.1f);
+		Assert.False(slow);
 
 		MusicPlayer m = MusicPlayer.instance;
 		m.Play();

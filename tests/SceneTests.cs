@@ -221,7 +221,8 @@ public class SceneTests : TestBase
 	static List<LocalizedTextItem> L(string text, Language lang = Language.En) => new List<LocalizedTextItem> { new LocalizedTextItem { text = text, language = lang } };
 
 	/// <summary>The dialog UI (texts following their speakers, a reply button) and a talk: "Hi" (reply "Bye" to "Ciao",
-	/// which ends it with both leaving, resuming at "later": French only, reply "Ok").</summary>
+	/// which ends it with both leaving, resuming at "later": French only, reply "Ok" to "Adieu", which ends it with the
+	/// default type, the player left sad).</summary>
 	static Dialog Talk()
 	{
 		var d = new GameObject("dialog", typeof(RectTransform)).AddComponent<Dialog>();
@@ -231,11 +232,11 @@ public class SceneTests : TestBase
 		d.buttonTexts[0].gameObject.AddComponent<Button>().onClick.AddListener(() => d.SelectOption(0));
 		d.leftContainer = Under<RectTransform>(d); d.rightContainer = Under<RectTransform>(d);
 		d.jumpAnim = AnimationCurve.Linear(0, 1, 1, 1);
-		DialogItem I(string name, List<LocalizedTextItem> text, string reply = null) => new DialogItem { name = name, text = text,
-			options = reply == null ? null : new List<DialogOption> { new DialogOption { target = "bye", text = L(reply) } } };
+		DialogItem I(string name, List<LocalizedTextItem> text, string reply = null, string target = "bye") => new DialogItem { name = name, text = text,
+			options = reply == null ? null : new List<DialogOption> { new DialogOption { target = target, text = L(reply) } } };
 		d.dialog = ScriptableObject.CreateInstance<DialogData>();
-		d.dialog.items = new List<DialogItem> { I("start", L("Hi"), "Bye"), I("bye", L("Ciao")), I("later", L("Salut", Language.Fr), "Ok") };
-		d.dialog.endings = new List<DialogEnding> { new DialogEnding { endItem = "bye", nextStart = "later", type = DialogEndingType.BothLeave } };
+		d.dialog.items = new List<DialogItem> { I("start", L("Hi"), "Bye"), I("bye", L("Ciao")), I("later", L("Salut", Language.Fr), "Ok", "adieu"), I("adieu", L("Adieu")) };
+		d.dialog.endings = new List<DialogEnding> { new DialogEnding { endItem = "bye", nextStart = "later", type = DialogEndingType.BothLeave }, new DialogEnding { endItem = "adieu" } };
 		return d;
 	}
 
@@ -271,12 +272,15 @@ public class SceneTests : TestBase
 		Frames(2);
 		Assert.Equal("anim-sexchange-press", c.queueEndAction);
 		Host.StepSeconds(3.2f);
+		AudioSource held = c.GetComponentInChildren<AudioSource>();
+		Assert.True(held.isPlaying); // set to loop after it started, it plays on past its 1 s clip
 		Assert.False(shit.pin1.physicObj.isKinematic);
 		Assert.True(shit.pin1.physicObj.transform.position.x > 0.95f);
 		Host.StepSeconds(3.4f);
 		Assert.False(shit.pin2.physicObj.isKinematic);
 		Tick(2);
 		Assert.IsType<WalkSceneState>(fsm.currentState);
+		Assert.False(held); // stopped as the state ended, and gone
 		Assert.Equal("anim-walk-loop-walk", c.currentAction);
 		Assert.Same(c.transform, s.camera.followTarget);
 		Assert.True(c.isFemale);
@@ -293,7 +297,7 @@ public class SceneTests : TestBase
 	[Fact]
 	public void TalkTakesAReplyEndsWithItsTypeAndResumesAtNextStartSkippingALine()
 	{
-		SubSceneState next = null;
+		SubSceneState next = null, sad = null;
 		Dialog d = null;
 		ObjectFSM fsm = null;
 		var ended = new List<DialogEndingType>();
@@ -301,7 +305,8 @@ public class SceneTests : TestBase
 		{
 			d = Talk();
 			var sub = Sub(g, "talk");
-			Ending(next = Ending(sub, Sub(g, "next")), sub);
+			Ending(next = Ending(sub, Sub(g, "next"), "BothLeave"), sub);
+			sad = Ending(sub, Sub(g, "sad"), "NPCLeavePlayerSad");
 			var talk = State<TalkApproachState>(fsm = Under<ObjectFSM>(sub));
 			talk.player = Ch(-2); talk.npc = Ch(2); talk.dialog = d;
 		}, A("x"));
@@ -325,6 +330,11 @@ public class SceneTests : TestBase
 		Assert.Equal("Ok", d.buttonTexts[0].text);
 		Frames(300);
 		Assert.NotEqual(0, d.buttonTexts[0].transform.localEulerAngles.z);
+		d.buttonTexts[0].GetComponent<Button>().onClick.Invoke();
+		Host.StepSeconds(0.6f);
+		Frames();
+		Assert.Equal(new[] { DialogEndingType.BothLeave, DialogEndingType.NPCLeavePlayerSad }, ended);
+		Assert.Same(sad, s.subScenes.currentState);
 		NoExceptions();
 	}
 
