@@ -143,8 +143,8 @@ public class Cable : MonoBehaviour
 		startItem.GetComponent<Rigidbody2D>().rotation = rotation3;
 		cableItems[0].rigidbody2D.rotation = rotation3;
 		startItemJoint.connectedBody = cableItems[0].rigidbody2D;
-		// Pins the start joint to the first item's tail, itemLength back along its local x.
-		startItemJoint.connectedAnchor = Vector3.left * itemLength;
+		// Pins the start joint to the first item's tail, its length back along its local x.
+		startItemJoint.connectedAnchor = Vector3.left * cableItems[0].GetComponent<BoxCollider2D>().size.x;
 		startItem.GetComponent<Rigidbody2D>().rotation = rotation3;
 		cableItems[0].rigidbody2D.rotation = rotation4;
 		CableEnd component = startItem.GetComponent<CableEnd>();
@@ -238,7 +238,7 @@ public class Cable : MonoBehaviour
 		num /= (float)cableItems.Count;
 		// Divided by Count - 1 because the first item's hinge is removed, so only the other items
 		// add reaction force.
-		num2 /= (float)(cableItems.Count - 1);
+		num2 /= Mathf.Max(1f, cableItems.Count - 1);
 		// Smoothed by deltaTime * 5. At 60 fps each frame moves about 8% toward the new value.
 		avgMovement = Mathf.Lerp(avgMovement, num, Time.deltaTime * 5f);
 		avgReactionForce = Mathf.Lerp(avgReactionForce, num2, Time.deltaTime * 5f);

@@ -19,6 +19,7 @@ public class ChainState : ObjectFSMState<Chain>
         target.loop.animationController.OnAnimationEvent += OnLoopAnimationEvent;
 
         counter = 0;
+        readyForRestart = false;
 
         target.loop.StartActionImmediately("anim-chainpassive");
 

@@ -177,7 +177,7 @@ public class Clickable : MonoBehaviour, PointerManager.IMouseOverSource
 	{
 		var ray = Camera.main.ScreenPointToRay (pos);
 		var hit = Physics2D.GetRayIntersection (ray);
-		return interactionArea.OverlapPoint(hit.point);
+		return hit.collider && interactionArea.OverlapPoint(hit.point);
 	}
 
 	private void SetIsDown(bool newIsDown)

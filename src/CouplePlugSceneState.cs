@@ -61,7 +61,7 @@ public class CouplePlugSceneState : ObjectFSMState<InteractiveObject>
 
             // Correct y position for #puppet animation.
             right.transform.position -= right.GetQueuedAnimWorldOffset();
-            right.transform.position -= left.GetAnimWorldOffset("anim-cc-disconnected-idle");
+            right.transform.position -= right.GetAnimWorldOffset("anim-cc-disconnected-idle");
         }
         if (couple)
         {

@@ -32,10 +32,11 @@ public class MusicPlayer : MonoBehaviour {
 		if (muted) {
 			// Remember whether music was playing, so unmuting does not start music that was
 			// already paused.
-			wasPlayingBeforeMute = isPlaying;
+			wasPlayingBeforeMute = wasPlayingBeforeMute || isPlaying;
 			Pause();
 		} else {
 			if (wasPlayingBeforeMute) Play();
+			wasPlayingBeforeMute = false;
 		}
 	}
 

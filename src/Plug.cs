@@ -137,7 +137,7 @@ public class Plug : MonoBehaviour, IGrabHandler
 		} else if (this.isClose && !this.plugged) {
 			Plug newPlug = this.FindClosestSocket ();
 			this.isClose = this.IsCloseTo (newPlug);
-			plugTo = newPlug;
+			plugTo = this.isClose ? newPlug : null;
 		}
 
 		bool changedPlugs = this.beforeGrabPlugged != plugTo;
