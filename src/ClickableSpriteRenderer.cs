@@ -28,9 +28,9 @@ public class ClickableSpriteRenderer : MonoBehaviour
 		UpdateSprite ();
 	}
 
-	void Start()
+	void Awake()
 	{
-		// Without an up sprite, the sprite shown at Start is used.
+		// Without an up sprite, the sprite shown at Awake is used.
 		if (!this.upSprite) 
 		{
 			this.upSprite = this.spriteRenderer.sprite;

@@ -60,15 +60,17 @@ public class ConfirmDialog : MonoBehaviour
 	public void Yes()
 	{
 		gameObject.SetActive (false);
-		confirmHandler();
-
+		Action handler = confirmHandler;
 		confirmHandler = null;
+
+		if (handler != null) handler();
 	}
 	public void No()
 	{
 		gameObject.SetActive (false);
-		cancelHandler();
-
+		Action handler = cancelHandler;
 		cancelHandler = null;
+
+		if (handler != null) handler();
 	}
 }

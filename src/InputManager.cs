@@ -260,6 +260,7 @@ public class InputManager : MonoBehaviour {
 			// && binds tighter than ||, so each mode pairs with its own condition.
 			if(mode == SwipeMode.Out && outRect || mode == SwipeMode.OutOrOver && (outRect || overRect)) {
 				if(IsSwipe(tr, swipeDir)) {
+					tr.swiped = true;
 					DebugDrawUtils.DrawScreenRect(rect, Color.green);
 					return true;
 				}

@@ -77,6 +77,7 @@ public class ObjectFSM : MonoBehaviour
 		if (this.currentState is T && onEnterCallback != null)
 		{
 			onEnterCallback(this.currentState);
+			return;
 		}
 		this.SetStateByType(typeof(T), onEnterCallback);
 	}

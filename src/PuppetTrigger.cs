@@ -59,6 +59,9 @@ public class PuppetTrigger : MonoBehaviour
 		if (!this.entered)
 			return;
 
+		if (!this.triggerObjects.Contains (c.gameObject) && !this.ended)
+			return;
+
 		// After ended, exit no longer reverts the inversion, the object or the sound. It only
 		// clears entered.
 		if (!this.ended) {

@@ -21,7 +21,6 @@ public class StupsWaitState : ObjectFSMState
 
     public override void OnEnterState()
     {
-        hitExecuted = false;
         hasLeft = false;
 
         if (Game.fixWebgl)
@@ -29,6 +28,7 @@ public class StupsWaitState : ObjectFSMState
             ImmediateHitNext();
             ImmediateStupsJump();
         }
+        hitExecuted = false;
 
         // Every entry puts focus back on characters[0] and queues it into the tense pose, whatever
         // the jumps above did.

@@ -228,6 +228,7 @@ public class SubSceneState: ObjectFSMState
 		{
 			return;
 		}
+		this.isEnding = true;
 
 		// Counted as soon as the ending is accepted, before the delay, so the limit holds even
 		// while the switch is pending.

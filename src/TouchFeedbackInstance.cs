@@ -73,7 +73,7 @@ public class TouchFeedbackInstance : MonoBehaviour
 		}
 		
 		// Update size multiplier of particles.
-		sizeMultiplier = Mathf.MoveTowards(sizeMultiplier, IsInteracting() ? 1 : 0, Game.realDeltaTime / endFadeoutTime);
+		sizeMultiplier = Mathf.MoveTowards(sizeMultiplier, 1, Game.realDeltaTime / endFadeoutTime);
 		
 		// Rotation slows as the interaction rect grows: full speed at size 0, none at screen
 		// height, half speed at half the height.
@@ -209,10 +209,10 @@ public class TouchFeedbackInstance : MonoBehaviour
 		var angle = Mathf.Lerp (0, 360, particleId / (float)particleCount) + angleOffset;
 		var pulseScale = Mathf.Lerp (pulseMin, pulseMax ,
 		                             Mathf.InverseLerp (-1, 1, Mathf.Sin(2 * Mathf.PI * Time.realtimeSinceStartup / pulsePeriod * pulseSpeedMultiplier)));
-		// The pulse is added to the radius. With defaults, 0.2 + 0.8..1.2 gives 1.0..1.4, cycling
+		// The pulse scales the radius. With defaults, 0.2 * 0.8..1.2 gives 0.16..0.24, cycling
 		// every pulsePeriod / pulseSpeedMultiplier real seconds.
-		float radiusX = radius * radiusMultiplier + pulseScale;
-		float radiusY = radius * radiusMultiplier + pulseScale;
+		float radiusX = radius * radiusMultiplier * pulseScale;
+		float radiusY = radius * radiusMultiplier * pulseScale;
 		var center = transform.position;
 		center		+= new Vector3(Mathf.Cos (angle * Mathf.Deg2Rad) * radiusX,
 		                           Mathf.Sin (angle * Mathf.Deg2Rad) * radiusY, 0);

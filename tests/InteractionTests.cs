@@ -123,6 +123,9 @@ public class InteractionTests : TestBase, IDisposable
 		Touch(0, 700, 400);
 		Assert.False(input.CheckSwipe(Vector3.right, rect, SwipeMode.Out));
 		Assert.True(input.CheckSwipe(Vector3.right, rect, SwipeMode.OutOrOver));
+		// One stroke is one swipe, however long it goes on.
+		Touch(0, 750, 400);
+		Assert.False(input.CheckSwipe(Vector3.right, rect, SwipeMode.OutOrOver));
 		Host.EndTouch(0);
 		Frames(2);
 		// A press that starts outside and ends inside is no click.
@@ -328,9 +331,11 @@ public class InteractionTests : TestBase, IDisposable
 			var v = Button("toggle", -1.5f, 1, typeof(SpriteRenderer)).gameObject.AddComponent<ClickableSpriteRenderer>();
 			(v.source, v.spriteRenderer) = (v.GetComponent<Clickable>(), v.GetComponent<SpriteRenderer>());
 			Sprite S() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
-			(v.upSprite, v.downSprite, v.toggleOnSprite) = (S(), S(), S());
+			// No up sprite: the one the renderer shows at wake is kept as it.
+			(v.spriteRenderer.sprite, v.downSprite, v.toggleOnSprite) = (S(), S(), S());
 			return v;
 		});
+		Assert.NotNull(view.spriteRenderer.sprite);
 		Clickable toggle = view.source, button = Button("button", 1.5f, 1), onPlug = Button("onPlug", 0, -1, typeof(Rigidbody2D), typeof(Plug));
 		toggle.isToggleSwitch = true;
 		Down(button);
@@ -404,6 +409,15 @@ public class InteractionTests : TestBase, IDisposable
 		Assert.True(ring);
 		Frames(15);
 		Assert.False(ring);
+
+		// A touch on nothing: the ring grows in and circles close, its pulse scaling the radius.
+		MoveTo(0, -1.5f, 2);
+		Touch(1, 500, 400, 30);
+		ring = Object.FindObjectOfType<TouchFeedbackInstance>();
+		var dots = new ParticleSystem.Particle[10];
+		ring.GetComponentInChildren<ParticleSystem>().GetParticles(dots);
+		Assert.All(dots, p => Assert.InRange((p.position - ring.transform.position).magnitude, 0.05f, 0.6f));
+		Assert.All(dots, p => Assert.True(p.size > 0));
 	}
 
 	[Fact]
@@ -446,6 +460,7 @@ public class InteractionTests : TestBase, IDisposable
 	{
 		Build(() => 0);
 		var lamp = Body("lamp", 1.5f, 0, true, typeof(BoxCollider2D));
+		Body("post", 2.3f, 0, true, typeof(BoxCollider2D));
 		var shown = new GameObject("shown");
 		var puppet = Body("puppet", -1.5f, 0, false, typeof(CircleCollider2D), typeof(PhysicalPuppet));
 		puppet.GetComponent<CircleCollider2D>().isTrigger = true;
@@ -458,6 +473,9 @@ public class InteractionTests : TestBase, IDisposable
 		MoveTo(1.5f, 0);
 		Assert.True(Scene.mainCamera.isInverted && shown.activeSelf);
 		Assert.Equal(1, Playing(trigger.triggerEnterSound));
+		// An unlisted collider leaving while the lamp is still inside changes nothing.
+		MoveTo(1.1f, 0);
+		Assert.True(Scene.mainCamera.isInverted && shown.activeSelf);
 		MoveTo(-1.5f, 0);
 		Assert.False(Scene.mainCamera.isInverted || shown.activeSelf);
 		Assert.Equal(1, Playing(trigger.triggerExitSound));

@@ -257,7 +257,10 @@ public class MenuTests : TestBase
 	[Fact]
 	public void DialogsAskFirstConfirmByButtonOrReturnCancelByEscapeAndDropASecondRequest()
 	{
+		// The WebGL keep-alive answers at wake, before any handler is set.
+		Game.fixWebgl = true;
 		var d = Make<ConfirmDialog>("Confirm", null);
+		Game.fixWebgl = false;
 		d.mainText = Make<Text>("Main", d);
 		d.smallText = Make<Text>("Small", d);
 		Button yes = Btn(d, d.Yes);
@@ -286,6 +289,15 @@ public class MenuTests : TestBase
 		yes.onClick.Invoke();
 		Assert.False(d.gameObject.activeSelf);
 		Assert.Equal(new[] { "http://example.org" }, Host.openedUrls);
+
+		// A confirm that opens the next dialog leaves that dialog its own handler.
+		int confirmed = 0;
+		d.OpenDialog("first", "", () => d.OpenDialog("second", "", () => confirmed++, null), null);
+		yes.onClick.Invoke();
+		Assert.Equal("second", d.mainText.text);
+		yes.onClick.Invoke();
+		Assert.Equal(1, confirmed);
+		NoExceptions();
 	}
 
 	[Fact]

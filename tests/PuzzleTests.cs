@@ -65,14 +65,15 @@ public class PuzzleTests : TestBase
 	[Fact]
 	public void SubSceneSettingsAndDelayedEndIntoTheMatchingStart()
 	{
-		SubSceneState a = null, b = null;
+		SubSceneState a = null, b = null, c = null;
 		int started = 0, wrongFrom = 0;
 		var s = LoadGameScene(g =>
 		{
-			a = AddSubScene(g, "a"); b = AddSubScene(g, "b");
+			a = AddSubScene(g, "a"); b = AddSubScene(g, "b"); c = AddSubScene(g, "c");
 			a.cameraMaxScale = 0.5f; a.sceneScale = 2; a.cameraInverted = false; a.atmoType = AtmoType.Night; a.atmoVolume = 0.5f;
 			b.cameraInverted = false; b.atmoType = AtmoType.Inside;
 			Ending(a, "late", b, 1);
+			Ending(a, "soon", c, 0.5f);
 			Ending(b, "back", a);
 			OnStart(b, b, "late", () => wrongFrom++);
 			OnStart(b, a, "late", () => started++);
@@ -87,6 +88,8 @@ public class PuzzleTests : TestBase
 		s.camera.Invert();
 
 		a.End("late");
+		// A second ending while the first is pending is dropped.
+		a.End("soon");
 		Assert.False(Game.input.inputEnabled);
 		Host.StepSeconds(0.9f);
 		Assert.Same(a, s.subScenes.currentState);
@@ -161,6 +164,12 @@ public class PuzzleTests : TestBase
 		Assert.Same(b, s.subScenes.currentState);
 		Assert.Equal((1, 1, 1), (started, relayed, entered));
 		Assert.Same(idle, other.currentState);
+		// Asked for the state it is in, with a callback: the callback runs once and the state stays.
+		int calls = 0;
+		other.SetStateByType<ObjectFSMState>(state => calls++);
+		Assert.Equal(1, calls);
+		Assert.Same(idle, other.currentState);
+		Assert.Single(other.stateHistory);
 		Assert.Equal("State: ObjectFSMState", bare.currentState.name);
 		b.End();
 		Frames(2);

@@ -355,7 +355,7 @@ public class SceneTests : TestBase
 			row.hitCutCharacter = row.characters[3];
 			State<StupsApproachState>(fsm).controller = row;
 			State<StupsWaitState>(fsm).controller = row;
-		}, Anims("stupsrelaxed stupstense stupsrelaxed-active-stupstense stupsrelaxed-fall-lieslope lieslope " +
+		}, Anims("stupsrelaxed stupstense stupsrelaxed-active-stupstense stupsrelaxed-fall-lieslope lieslope direct-hit-stupstense direct-poke-stupstense " +
 			string.Join(" ", n.Select(i => $"stupsrelaxed-passive-{i}-stupstense stupstense-{i}-stupsrelaxed")),
 			n.Select(i => A($"stupstense-poke-{i}-stupstense", 1, "action-stups")).Concat(n.Select(i => A($"stupstense-hit-{i}-stupstense", 1, "action-hit")))
 			.Concat(new[] { A("stupsrelaxed-turn-stupsrelaxed", flip: true), A("stupsrelaxed-leave-walk", flip: true), A("walk-loop-walk", dx: -1) }).ToArray()));
@@ -392,6 +392,13 @@ public class SceneTests : TestBase
 		Assert.Same(c[1], row.activeCharacter);
 		Frames();
 		Assert.Same(hit, s.subScenes.currentState);
+
+		// On a later entry the WebGL keep-alive jumps past the hit, which keeps the camera unzoomed.
+		Game.fixWebgl = true;
+		(row.cutFromButtonToHitCharacter, row.cutFromNightCharacter) = (c[1], c[1]);
+		s.camera.maxScale = 0.65f;
+		row.GetComponent<ObjectFSM>().SetStateByType<StupsWaitState>();
+		Assert.Equal(1, s.camera.maxScale);
 		NoExceptions();
 	}
 }
